@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using ZendaVik.Log;
-using ZendaVik.SolvanexPowerXmlCreator;
+using ZendaVik.DopPowerXmlCreator;
 
 namespace ZendaVik.HTML5PointConverter
 {
