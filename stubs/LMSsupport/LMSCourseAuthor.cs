@@ -76,7 +76,7 @@ namespace ZendaVik.PowerFlashPointSDK.LMSsupport
         /// <summary>The page the LMS launches.</summary>
         public void SetMainResourse(string file, string folderInZip)
         {
-            _mainResource = Combine(folderInZip, Path.GetFileName(file));
+            _mainResource = Combine(folderInZip, FileName(file));
             AddCourseResource(file, folderInZip);
         }
 
@@ -93,7 +93,7 @@ namespace ZendaVik.PowerFlashPointSDK.LMSsupport
 
         public void AddCourseResource(string file, string folderInZip)
         {
-            _resources.Add(new KeyValuePair<string, string>(file, Combine(folderInZip, Path.GetFileName(file))));
+            _resources.Add(new KeyValuePair<string, string>(file, Combine(folderInZip, FileName(file))));
         }
 
         /// <summary>Writes the course zip, replacing any file of that name.</summary>
@@ -114,9 +114,15 @@ namespace ZendaVik.PowerFlashPointSDK.LMSsupport
                 }
                 else
                 {
-                    AddText(zip, "imsmanifest.xml", Manifest());
+                    WriteManifest(zip.CreateEntry("imsmanifest.xml").Open());
                 }
             }
+        }
+
+        /// <summary>The file's name, also from a Windows path.</summary>
+        private static string FileName(string file)
+        {
+            return Path.GetFileName(file.Replace('\\', '/'));
         }
 
         private static string Combine(string folder, string file)
@@ -140,14 +146,13 @@ namespace ZendaVik.PowerFlashPointSDK.LMSsupport
                    "function getAPI(){var api=findAPI(window);if(!api&&window.opener)api=findAPI(window.opener);return api;}\n";
         }
 
-        private string Manifest()
+        private void WriteManifest(Stream stream)
         {
             bool scorm12 = _type == CourseType.Type.SCORM_1_2;
             string adlcp = scorm12 ? "http://www.adlnet.org/xsd/adlcp_rootv1p2" : "http://www.adlnet.org/xsd/adlcp_v1p3";
             string version = scorm12 ? "1.2" : _type == CourseType.Type.IMS_SCORM_2004_2nd_Edition ? "CAM 1.3"
                 : _type == CourseType.Type.IMS_SCORM_2004_3rd_Edition ? "2004 3rd Edition" : "2004 4th Edition";
-            StringBuilder text = new StringBuilder();
-            using (XmlWriter xml = XmlWriter.Create(text, new XmlWriterSettings { Indent = true }))
+            using (XmlWriter xml = XmlWriter.Create(stream, new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) }))
             {
                 xml.WriteStartElement("manifest", scorm12 ? "http://www.imsproject.org/xsd/imscp_rootv1p1p2" : "http://www.imsglobal.org/xsd/imscp_v1p1");
                 xml.WriteAttributeString("identifier", "MANIFEST1");
@@ -180,7 +185,7 @@ namespace ZendaVik.PowerFlashPointSDK.LMSsupport
                     if (scorm12)
                     {
                         xml.WriteElementString("masteryscore", adlcp, _items[i].MasteryScore.ToString());
-                        xml.WriteElementString("maxtimeallowed", adlcp, _items[i].MaxTimeAllowed);
+                        if (!string.IsNullOrEmpty(_items[i].MaxTimeAllowed)) xml.WriteElementString("maxtimeallowed", adlcp, _items[i].MaxTimeAllowed);
                     }
                     else
                     {
@@ -209,11 +214,13 @@ namespace ZendaVik.PowerFlashPointSDK.LMSsupport
                     xml.WriteAttributeString("href", resource.Value);
                     xml.WriteEndElement();
                 }
+                xml.WriteStartElement("file");
+                xml.WriteAttributeString("href", ApiWrapperName);
+                xml.WriteEndElement();
                 xml.WriteEndElement();
                 xml.WriteEndElement();
                 xml.WriteEndElement();
             }
-            return text.ToString();
         }
 
         private static void WriteLangString(XmlWriter xml, string element, string value)
