@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 using ZendaVik.DopPowerXmlCreator;
 using ZendaVik.HTML5PointConverter;
@@ -21,10 +22,10 @@ namespace HTML5Point.Tests
         }
 
         /// <summary>A slide with a video shape (id 2), then an audio shape (id 3), and an entrance with a sound.</summary>
-        private static string MediaSlide()
+        private static string MediaSlide(int seconds)
         {
             string folder = ConverterTests.NewFolder();
-            Run("ffmpeg", "-f lavfi -i testsrc=d=1:s=320x240 -f lavfi -i sine=d=1 -shortest \"" + Path.Combine(folder, "clip.avi") + "\"");
+            Run("ffmpeg", "-f lavfi -i testsrc=d=" + seconds + ":s=320x240 -f lavfi -i sine=d=1 -shortest \"" + Path.Combine(folder, "clip.avi") + "\"");
             Run("ffmpeg", "-f lavfi -i sine=d=1 \"" + Path.Combine(folder, "sound.wav") + "\"");
             Slide slide = new Slide { Width = 720, Height = 540, BackgroundImgPath = Path.Combine(ConverterTests.Example, "background.jpg") };
             Shape video = new Shape { Id = "2", Type = ShapeType.Video, Video = { FilePath = "clip.avi" } };
@@ -46,7 +47,7 @@ namespace HTML5Point.Tests
             string output = Path.Combine(ConverterTests.NewFolder(), "deck.html");
             converter.InitializeConversion(output, 1, new Fonts());
 
-            Assert.Equal(1, converter.ConvertSlide(MediaSlide()));
+            Assert.Equal(1, converter.ConvertSlide(MediaSlide(1)));
 
             string folder = output.Replace(".html", "");
             Assert.Equal(new[] { "start clip.avi", "end", "start sound.wav", "end" }, events);
@@ -62,19 +63,25 @@ namespace HTML5Point.Tests
         }
 
         [Fact]
-        public void CancelDuringMediaStopsAtTheNextShape()
+        public void CancelDuringMediaKillsFfmpegAndStopsAtTheNextShape()
         {
             Html5Converter converter = new Html5Converter(ConverterTests.Install);
             List<Html5Converter.ConversionStatus> statuses = new List<Html5Converter.ConversionStatus>();
             converter.OnConversionCompletion += statuses.Add;
-            converter.OnMediaConversionStart += file => converter.CancelConversion();
+            converter.OnMediaConversionStart += file => new Thread(() =>
+            {
+                for (int wait = 0; wait < 200 && Process.GetProcessesByName("ffmpeg").Length == 0; wait++) Thread.Sleep(50);
+                converter.CancelConversion();
+            }).Start();
             string output = Path.Combine(ConverterTests.NewFolder(), "deck.html");
             converter.InitializeConversion(output, 1, new Fonts());
 
-            Assert.Equal(-1, converter.ConvertSlide(MediaSlide()));
+            Assert.Equal(-1, converter.ConvertSlide(MediaSlide(60)));
 
+            string folder = output.Replace(".html", "");
             Assert.Equal(Html5Converter.ConversionStatus.Cancelled, Assert.Single(statuses));
-            Assert.False(File.Exists(Path.Combine(output.Replace(".html", ""), "as1s3.mp3")));
+            Assert.Equal("", Run("ffprobe", "-show_entries format=duration -of csv=p=0 \"" + Path.Combine(folder, "vs1s2.mp4") + "\""));
+            Assert.False(File.Exists(Path.Combine(folder, "as1s3.mp3")));
         }
     }
 }
