@@ -70,7 +70,7 @@ namespace HTML5Point.Tests
             converter.OnConversionCompletion += statuses.Add;
             converter.OnMediaConversionStart += file => new Thread(() =>
             {
-                for (int wait = 0; wait < 200 && Process.GetProcessesByName("ffmpeg").Length == 0; wait++) Thread.Sleep(50);
+                for (int wait = 0; wait < 200 && Process.GetProcessesByName("ffmpeg").Length < 2; wait++) Thread.Sleep(50);
                 converter.CancelConversion();
             }).Start();
             string output = Path.Combine(ConverterTests.NewFolder(), "deck.html");
