@@ -1510,8 +1510,8 @@ namespace ZendaVik.HTML5PointConverter
         }
         if (timeLine.AutoMode == true) {
           int time = (int)(timeLine.AutoAdvanceDuration * 1000);
-          string autoString = "s" + _slideNo + ":{t:{i:0,c:0,n:1},g:0,a:1,f:0,c:{i:"
-                              + time + ",c0:{i:" + time + ",c0:{c0:" + 0 + ",c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
+          string autoString = "s" + _slideNo + ":{t:{i:0,c:0,n:1},g:0,a:1,f:0,c:{i:1,c0:{i:"
+                              + time + ",c0:{c0:" + 0 + ",c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
           if (LogHelper.Logger.IsDebugEnabled == true) {
             LogHelper.Logger.Debug("end CreateAnimationStringFromDopSequence");
           }

@@ -165,5 +165,17 @@ namespace HTML5Point.Tests
             Assert.Equal(Html5Converter.ConversionStatus.Cancelled, Assert.Single(statuses));
             Assert.Equal(-1, converter.ConvertSlide(Path.Combine(Example, "slide1.xml")));
         }
+
+        [Fact]
+        public void SlideThatAdvancesByItselfHasOneTimedStep()
+        {
+            Slide slide = new Slide { Width = 720, Height = 540, BackgroundImgPath = Path.Combine(Example, "background.jpg") };
+            slide.TimeLine.AutoMode = true;
+            slide.TimeLine.AutoAdvanceDuration = 2.5f;
+
+            string page = File.ReadAllText(Convert(new Html5Converter(Install), new Fonts(), WriteSlide(NewFolder(), "s.xml", slide)));
+
+            Assert.Contains("s1:{t:{i:0,c:0,n:1},g:0,a:1,f:0,c:{i:1,c0:{i:2500,c0:{c0:0,c1:2500,c2:2500,c4:'n',v:0}}}}", page);
+        }
     }
 }
