@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using ZendaVik.Log;
 using ZendaVik.DopPowerXmlCreator;
 
@@ -187,6 +189,10 @@ namespace ZendaVik.HTML5PointConverter
             // itself.
             _privateFlagConversionInProgress = true;
             int exitCodeConversion;
+            // The page's script and styles are written with invariant numbers (0.75, not 0,75),
+            // whatever the caller's culture.
+            CultureInfo callerCulture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
                 exitCodeConversion = _objConversion.ConvertSlide(slideXmlFilePath);
@@ -195,6 +201,10 @@ namespace ZendaVik.HTML5PointConverter
             {
                 LastError = ex.Message;
                 exitCodeConversion = -2;
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = callerCulture;
             }
             _privateFlagConversionInProgress = false;
             switch (exitCodeConversion)

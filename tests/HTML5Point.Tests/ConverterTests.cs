@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml.Serialization;
 using Xunit;
 using ZendaVik.DopPowerXmlCreator;
@@ -176,6 +178,29 @@ namespace HTML5Point.Tests
             string page = File.ReadAllText(Convert(new Html5Converter(Install), new Fonts(), WriteSlide(NewFolder(), "s.xml", slide)));
 
             Assert.Contains("s1:{t:{i:0,c:0,n:1},g:0,a:1,f:0,c:{i:1,c0:{i:2500,c0:{c0:0,c1:2500,c2:2500,c4:'n',v:0}}}}", page);
+        }
+
+        [Fact]
+        public void NumbersAreWrittenWithADecimalPointInACommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Html5Converter converter = new Html5Converter(Install);
+                converter.Settings.OutputWindowScale = 75;
+                Slide slide = new Slide { Width = 720.5f, Height = 540, BackgroundImgPath = Path.Combine(Example, "background.jpg") };
+
+                string page = File.ReadAllText(Convert(converter, new Fonts(), WriteSlide(NewFolder(), "s.xml", slide)));
+
+                Assert.Contains(",sw:720.5,", page);
+                Assert.Contains(",f:0.75,", page);
+                Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
