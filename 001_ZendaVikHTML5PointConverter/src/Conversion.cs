@@ -43,6 +43,15 @@ namespace ZendaVik.HTML5PointConverter
       if (LogHelper.Logger.IsDebugEnabled == true) {
         LogHelper.Logger.Debug("o/p filename: " + OutputHtmlFile);
       }
+      // A new output keeps nothing of an earlier output's schedule, backgrounds, notes, formats
+      // and fonts.
+      _animationString = null;
+      _backgorund = "0,";
+      _notes = "{s0:0";
+      _animationAudioFilesCount = 0;
+      _listFontDetails.Clear();
+      _textFieldFormatList.Clear();
+      _textFieldFormatListForRotation.Clear();
       // Five characters are removed from the end of the path, which assumes it ends in ".html".
       // For example, "C:\out\deck.html" becomes the folder "C:\out\deck".
       OutputHtmlFolder = OutputHtmlFile.Substring(0, OutputHtmlFile.Length - 5);

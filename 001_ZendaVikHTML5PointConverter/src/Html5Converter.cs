@@ -157,6 +157,8 @@ namespace ZendaVik.HTML5PointConverter
             // Call once per output before ConvertSlide; the player outline is created here from
             // the slide count.
             LastError = String.Empty;
+            // A new conversion is not stopped by the cancellation of an earlier one.
+            CancelConversionFlag = false;
             //Re-Initializing BackgroundFilePath path structure
             BackgroundFilePath = new List<BackPath>();
             _objConversion.ObjPresentation.Fonts = font;
@@ -278,9 +280,10 @@ namespace ZendaVik.HTML5PointConverter
         /// </summary>
         public void CancelConversion()
         {
-            // Setting the flag makes later ConvertSlide calls return -1. When idle, Cancelled is
-            // raised straight away; when a slide is converting, only ffmpeg is killed and the
-            // slide's return code decides which event is raised.
+            // Setting the flag makes later ConvertSlide calls return -1 until the next
+            // InitializeConversion. When idle, Cancelled is raised straight away; when a slide is
+            // converting, only ffmpeg is killed and the slide's return code decides which event is
+            // raised.
             CancelConversionFlag = true;
             if (!_privateFlagConversionInProgress)
             {

@@ -161,11 +161,16 @@ namespace HTML5Point.Tests
             List<Html5Converter.ConversionStatus> statuses = new List<Html5Converter.ConversionStatus>();
             converter.OnConversionCompletion += statuses.Add;
             converter.InitializeConversion(Path.Combine(NewFolder(), "deck.html"), 2, new Fonts());
+            Assert.Equal(0, converter.ConvertSlide(Path.Combine(Example, "slide1.xml")));
 
             converter.CancelConversion();
 
             Assert.Equal(Html5Converter.ConversionStatus.Cancelled, Assert.Single(statuses));
-            Assert.Equal(-1, converter.ConvertSlide(Path.Combine(Example, "slide1.xml")));
+            Assert.Equal(-1, converter.ConvertSlide(Path.Combine(Example, "slide2.xml")));
+
+            // A new conversion on the same converter runs, with nothing of the cancelled one.
+            string page = File.ReadAllText(Convert(converter, new Fonts(), Path.Combine(Example, "slide1.xml"), Path.Combine(Example, "slide2.xml")));
+            Assert.Contains(",i:[0,1,1],f:", page);
         }
 
         [Fact]
