@@ -301,24 +301,26 @@ namespace ZendaVik.HTML5PointConverter
         /// </summary>
         private void CancelConversionSupportffmpeg()
         {
-            // Matches every process named ffmpeg on the machine, not only those started by this
-            // converter. The first Kill that throws stops the rest of the loop.
-            Process[] processArray = Process.GetProcessesByName("ffmpeg");
-            try
+            // Only the ffmpeg processes that MediaConverter started and that still run are killed,
+            // and one Kill that throws does not keep the others running.
+            lock (MediaConverter.RunningProcesses)
             {
-                foreach (Process processInstance in processArray)
+                foreach (Process processInstance in MediaConverter.RunningProcesses)
                 {
-                    processInstance.Kill();
-                    if (LogHelper.Logger.IsDebugEnabled)
-                        LogHelper.Logger.Info("Successfully killed one process ffmpeg.exe");
+                    try
+                    {
+                        processInstance.Kill();
+                        if (LogHelper.Logger.IsDebugEnabled)
+                            LogHelper.Logger.Info("Successfully killed one process ffmpeg.exe");
+                    }
+                    catch (Exception e)
+                    {
+                        if (LogHelper.Logger.IsDebugEnabled)
+                            LogHelper.Logger.Error("Could not kill process ffmpeg.exe:" + e.Message);
+                    }
                 }
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("Successfully killed all process ffmpeg.exe");
-            }
-            catch (Exception e)
-            {
-                if (LogHelper.Logger.IsDebugEnabled)
-                    LogHelper.Logger.Error("Could not kill process ffmpeg.exe:" + e.Message);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using ZendaVik.Log;
@@ -19,6 +20,11 @@ namespace ZendaVik.HTML5PointConverter
         private readonly string _outFileName = "";
         private ManualResetEvent _mev = new ManualResetEvent(false);
         private static readonly LogHelper LogHelper = new LogHelper(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.ToString());
+        /// <summary>
+        /// The ffmpeg processes started here that have not ended yet; Html5Converter kills them on
+        /// cancel. Locked while it is read or changed.
+        /// </summary>
+        internal static readonly List<Process> RunningProcesses = new List<Process>();
         /// <summary>
         /// Size is truncated to int, then each side is rounded to the nearest multiple of 10, with
         /// remainder 5 rounding up. For example 243.7 by 187.2 becomes 240 by 190, and 245 becomes
@@ -109,6 +115,7 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("video to swf conversion started");
                 process.Start();
+                lock (RunningProcesses) RunningProcesses.Add(process);
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("video to swf conversion completed");
                 process.WaitForExit();
@@ -118,6 +125,8 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("error in video to mp4 conversion");
             }
+            lock (RunningProcesses) RunningProcesses.Remove(process);
+            process.Close();
         }
 
         private void ConvertVideoToMp4()
@@ -142,6 +151,7 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("video to mp4 conversion started");
                 process.Start();
+                lock (RunningProcesses) RunningProcesses.Add(process);
                 // The completion log comes after WaitForExit here, so it marks the real end of the
                 // encode.
                 process.WaitForExit();
@@ -153,6 +163,8 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("error in video to mp4 conversion");
             }
+            lock (RunningProcesses) RunningProcesses.Remove(process);
+            process.Close();
             // Must stay outside the try so that VideoConversion is released on both success and
             // failure.
             _mev.Set();
@@ -182,6 +194,7 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("video to ogg conversion started");
                 process.Start();
+                lock (RunningProcesses) RunningProcesses.Add(process);
                 // Process.Start returns at once, so this "completed" line is logged before the
                 // encode has finished.
                 if (LogHelper.Logger.IsDebugEnabled)
@@ -193,6 +206,8 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("error video to ogg conversion");
             }
+            lock (RunningProcesses) RunningProcesses.Remove(process);
+            process.Close();
         }
 
         /// <summary>
@@ -230,6 +245,7 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("audio to mp3 Conversion started");
                 process.Start();
+                lock (RunningProcesses) RunningProcesses.Add(process);
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Info("mp3 Conversion completed");
                 process.WaitForExit();
@@ -239,6 +255,8 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("error in audio to mp3 conversion");
             }
+            lock (RunningProcesses) RunningProcesses.Remove(process);
+            process.Close();
             // Set regardless of outcome so that AudioConversion cannot block forever.
             _mev.Set();
         }
@@ -266,6 +284,7 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("audio to ogg Conversion started");
                 process.Start();
+                lock (RunningProcesses) RunningProcesses.Add(process);
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("audio to ogg Conversion completed");
                 process.WaitForExit();
@@ -275,6 +294,8 @@ namespace ZendaVik.HTML5PointConverter
                 if (LogHelper.Logger.IsDebugEnabled)
                     LogHelper.Logger.Error("error in audio to ogg conversion");
             }
+            lock (RunningProcesses) RunningProcesses.Remove(process);
+            process.Close();
         }
     }
     

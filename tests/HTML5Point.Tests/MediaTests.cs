@@ -63,25 +63,28 @@ namespace HTML5Point.Tests
         }
 
         [Fact]
-        public void CancelDuringMediaKillsFfmpegAndStopsAtTheNextShape()
+        public void CancelDuringMediaKillsItsFfmpegOnlyAndStopsAtTheNextShape()
         {
+            Process bystander = Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -v error -re -f lavfi -i sine=d=60 -f null -") { UseShellExecute = false });
             Html5Converter converter = new Html5Converter(ConverterTests.Install);
             List<Html5Converter.ConversionStatus> statuses = new List<Html5Converter.ConversionStatus>();
             converter.OnConversionCompletion += statuses.Add;
+            string output = Path.Combine(ConverterTests.NewFolder(), "deck.html");
+            string folder = output.Replace(".html", "");
             converter.OnMediaConversionStart += file => new Thread(() =>
             {
-                for (int wait = 0; wait < 200 && Process.GetProcessesByName("ffmpeg").Length < 2; wait++) Thread.Sleep(50);
+                for (int wait = 0; wait < 200 && !(File.Exists(Path.Combine(folder, "vs1s2.mp4")) && File.Exists(Path.Combine(folder, "vs1s2.ogg"))); wait++) Thread.Sleep(50);
                 converter.CancelConversion();
             }).Start();
-            string output = Path.Combine(ConverterTests.NewFolder(), "deck.html");
             converter.InitializeConversion(output, 1, new Fonts());
 
             Assert.Equal(-1, converter.ConvertSlide(MediaSlide(60)));
 
-            string folder = output.Replace(".html", "");
             Assert.Equal(Html5Converter.ConversionStatus.Cancelled, Assert.Single(statuses));
             Assert.Equal("", Run("ffprobe", "-show_entries format=duration -of csv=p=0 \"" + Path.Combine(folder, "vs1s2.mp4") + "\""));
             Assert.False(File.Exists(Path.Combine(folder, "as1s3.mp3")));
+            Assert.False(bystander.HasExited);
+            bystander.Kill();
         }
     }
 }
