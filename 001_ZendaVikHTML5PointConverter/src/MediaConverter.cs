@@ -235,8 +235,8 @@ namespace ZendaVik.HTML5PointConverter
                     RedirectStandardOutput = false
                 }
             };
-            // Unlike the video commands, this command has no -y.
-            string commandLine = " -i \"" + _inFileName + "\"" +
+            // -y overwrites an MP3 of the same out-name, as the video commands do.
+            string commandLine = " -i \"" + _inFileName + "\" -y" +
                           " -ab 64k \"" + Conversion.OutputHtmlFolder + "\\" + _outFileName + ".mp3\"";
             process.StartInfo.Arguments = commandLine;
 
@@ -274,7 +274,7 @@ namespace ZendaVik.HTML5PointConverter
                 }
             };
             // Vorbis at quality 0, with the file name built the same way as the MP3 output.
-            string commandLine = " -i \"" + _inFileName + "\"" +
+            string commandLine = " -i \"" + _inFileName + "\" -y" +
                                  " -acodec libvorbis -q 0 \"" + Conversion.OutputHtmlFolder + "\\" + _outFileName +
                                  ".ogg\"";
             process.StartInfo.Arguments = commandLine;

@@ -63,6 +63,28 @@ namespace HTML5Point.Tests
         }
 
         [Fact]
+        public void ConvertingAgainReplacesTheAudio()
+        {
+            string output = Path.Combine(ConverterTests.NewFolder(), "deck.html");
+            foreach (int seconds in new[] { 1, 2 })
+            {
+                string folder = ConverterTests.NewFolder();
+                Run("ffmpeg", "-f lavfi -i sine=d=" + seconds + " \"" + Path.Combine(folder, "sound.wav") + "\"");
+                Slide slide = new Slide { Width = 720, Height = 540, BackgroundImgPath = Path.Combine(ConverterTests.Example, "background.jpg") };
+                slide.Shapes.Add(new Shape { Id = "3", Type = ShapeType.Audio, Audio = { FilePath = "sound.wav" } });
+                Html5Converter converter = new Html5Converter(ConverterTests.Install);
+                converter.InitializeConversion(output, 1, new Fonts());
+                converter.ConvertSlide(ConverterTests.WriteSlide(folder, "slide.xml", slide));
+            }
+
+            foreach (string file in new[] { "as1s3.mp3", "as1s3.ogg" })
+            {
+                string duration = Run("ffprobe", "-show_entries format=duration -of csv=p=0 \"" + Path.Combine(output.Replace(".html", ""), file) + "\"");
+                Assert.StartsWith("2.0", duration);
+            }
+        }
+
+        [Fact]
         public void CancelDuringMediaKillsItsFfmpegOnlyAndStopsAtTheNextShape()
         {
             Process bystander = Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -v error -re -f lavfi -i sine=d=60 -f null -") { UseShellExecute = false });
