@@ -266,11 +266,10 @@ namespace ZendaVik.HTML5PointConverter
         /// </summary>
         private void CallScorm()
         {
-            // The output folder is found by removing the file name from the full path. Replace
-            // removes every occurrence, including any in a folder name.
+            // The output folder is found by removing the file name from the end of the full path.
             string fileName = Path.GetFileName(Html5ConverterConstants.OutputHtmlFilePath);
             if (string.IsNullOrEmpty(fileName)) fileName = "";
-            String outputFolder = Html5ConverterConstants.OutputHtmlFilePath.Replace(fileName, "");
+            String outputFolder = Html5ConverterConstants.OutputHtmlFilePath.Remove(Html5ConverterConstants.OutputHtmlFilePath.Length - fileName.Length);
             ScormHandler objScorm = new ScormHandler(Settings);
             objScorm.PackageForLms(Html5ConverterConstants.OutputHtmlFilePath, outputFolder);
         }

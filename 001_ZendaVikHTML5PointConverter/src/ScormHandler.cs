@@ -87,7 +87,7 @@ namespace ZendaVik.HTML5PointConverter
             // added or the course is created.
             if (fileExt == null) return;
             //Exract directory path.
-            string folderPath = scormInputPath.Replace(fileExt, "");
+            string folderPath = scormInputPath.Remove(scormInputPath.Length - fileExt.Length);
             //Set main resource path
             obj.SetMainResourse(scormInputPath, "");
             //Add files of folder as resource
@@ -121,7 +121,7 @@ namespace ZendaVik.HTML5PointConverter
             System.IO.File.Delete(Html5ConverterConstants.OutputHtmlFilePath);
             // Removes the folder named like the output HTML file without ".html"; throws if that
             // folder is absent, after the zip is already written.
-            System.IO.Directory.Delete(Html5ConverterConstants.OutputHtmlFilePath.Replace(".html", ""), true);
+            System.IO.Directory.Delete(Conversion.OutputHtmlFolder, true);
         }
 
         #endregion Public Methods
