@@ -89,6 +89,7 @@ namespace ZendaVik.HTML5PointConverter
         if (LogHelper.Logger.IsDebugEnabled == true) {
           LogHelper.Logger.Error("Copying support files, File not found exception, filePath: " + ex);
         }
+        throw;
       }
       //create player html
       //html
