@@ -41,8 +41,10 @@ namespace InclussionListManip
                 AddInSecurityEntry entry = new AddInSecurityEntry(vstokURL, sPublicKey);
                 UserInclusionList.Add(entry);
             }
-            catch
+            catch (Exception ex)
             {
+                Console.WriteLine(" Exception: The add-in could not be added to the inclusion list: " + ex.Message);
+                Environment.ExitCode = 1;
             }
         }
 
@@ -82,8 +84,10 @@ namespace InclussionListManip
             {
                 UserInclusionList.Remove(vstokURL);
             }
-            catch
+            catch (Exception ex)
             {
+                Console.WriteLine(" Exception: The add-in could not be removed from the inclusion list: " + ex.Message);
+                Environment.ExitCode = 1;
             }
         }
     }

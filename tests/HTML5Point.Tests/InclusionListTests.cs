@@ -47,6 +47,24 @@ namespace HTML5Point.Tests
             Assert.DoesNotContain(Entries(), e => e.StartsWith(new Uri(manifest).AbsoluteUri));
         }
 
+        [Fact]
+        public void AddAndRemoveReportAnInclusionListThatCannotBeOpened()
+        {
+            // The user's registry cannot be opened when the home folder is a file.
+            string folder = ConverterTests.NewFolder();
+            string home = Path.Combine(folder, "home");
+            File.WriteAllText(home, "");
+            string manifest = Path.Combine(folder, "HTML5Point.vsto");
+            File.WriteAllText(manifest, "<assembly>" + Key + "</assembly>");
+
+            foreach (string option in new[] { "-i", "-u" })
+            {
+                string output;
+                Assert.Equal(1, ProgramTests.RunProgram("InclussionListManip.exe", option + " \"" + manifest + "\"", ConverterTests.Install, out output, home));
+                Assert.Contains("could not be", output);
+            }
+        }
+
         [Theory]
         [InlineData("")]
         [InlineData("-x file.vsto")]

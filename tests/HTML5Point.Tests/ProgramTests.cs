@@ -7,8 +7,8 @@ namespace HTML5Point.Tests
 {
     public class ProgramTests
     {
-        /// <summary>Runs a built program under Mono in the folder and returns its exit code.</summary>
-        internal static int RunProgram(string program, string arguments, string folder, out string output)
+        /// <summary>Runs a built program under Mono in the folder, with another home folder if given, and returns its exit code.</summary>
+        internal static int RunProgram(string program, string arguments, string folder, out string output, string home = null)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(ConverterTests.Install, program) + "\" " + arguments)
             {
@@ -16,6 +16,7 @@ namespace HTML5Point.Tests
                 RedirectStandardOutput = true,
                 WorkingDirectory = folder
             };
+            if (home != null) start.EnvironmentVariables["HOME"] = home;
             using (Process process = Process.Start(start))
             {
                 output = process.StandardOutput.ReadToEnd();
