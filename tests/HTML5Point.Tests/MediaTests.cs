@@ -25,7 +25,7 @@ namespace HTML5Point.Tests
         private static string MediaSlide(int seconds)
         {
             string folder = ConverterTests.NewFolder();
-            Run("ffmpeg", "-f lavfi -i testsrc=d=" + seconds + ":s=320x240 -f lavfi -i sine=d=1 -shortest \"" + Path.Combine(folder, "clip.avi") + "\"");
+            Run("ffmpeg", "-f lavfi -i testsrc=d=" + seconds + ":s=320x240 -f lavfi -i sine=d=1 \"" + Path.Combine(folder, "clip.avi") + "\"");
             Run("ffmpeg", "-f lavfi -i sine=d=1 \"" + Path.Combine(folder, "sound.wav") + "\"");
             Slide slide = new Slide { Width = 720, Height = 540, BackgroundImgPath = Path.Combine(ConverterTests.Example, "background.jpg") };
             Shape video = new Shape { Id = "2", Type = ShapeType.Video, Video = { FilePath = "clip.avi" } };
