@@ -20,7 +20,7 @@ namespace ZendaVik.HTML5PointConverter
     private readonly List<TextFieldFormatForRotation> _textFieldFormatListForRotation = new List<TextFieldFormatForRotation>();
     private int _slideNo;
     private string _animationString;
-    private string _backgorund = "0,";
+    private string _background = "0,";
     private string _notes = "{s0:0";
     public readonly Presentation ObjPresentation = new Presentation();
 
@@ -46,7 +46,7 @@ namespace ZendaVik.HTML5PointConverter
       // A new output keeps nothing of an earlier output's schedule, backgrounds, notes, formats
       // and fonts.
       _animationString = null;
-      _backgorund = "0,";
+      _background = "0,";
       _notes = "{s0:0";
       _animationAudioFilesCount = 0;
       _listFontDetails.Clear();
@@ -408,7 +408,7 @@ namespace ZendaVik.HTML5PointConverter
       divSlide.Class = "SC";
       Img imgBgImage = new Img();
       //converting backpath into integer for faster schedule conversion
-      _backgorund += CheckBackgroundRedundancy(_slideNo, readXml.BackgroundImgPath) + ",";
+      _background += CheckBackgroundRedundancy(_slideNo, readXml.BackgroundImgPath) + ",";
 
       divSlide.Nodes.Add(imgBgImage);
       divResizer.Nodes.Add(divSlide);
@@ -521,7 +521,7 @@ namespace ZendaVik.HTML5PointConverter
       Script scriptGlobalVariables = new Script {
         Type = "text/javascript",
         Value = "var gv={w:0,h:0,t:" + divResizer.Nodes.Count + ",a:'" + Address + "',v:0,sh:" + Html5Converter.PresentationHeight
-                + ",sw:" + Html5Converter.PresentationWidth + ",s:" + (Settings.ScormOutput ? 1 : 0) + ",i:[" + _backgorund.TrimEnd(',')
+                + ",sw:" + Html5Converter.PresentationWidth + ",s:" + (Settings.ScormOutput ? 1 : 0) + ",i:[" + _background.TrimEnd(',')
                 + "],f:" + (Settings.FitToWindow ? 0f : Settings.OutputWindowScale / 100f) + ",r:" + 1 + ",p:0};gBD();"
       };
       openHtml.Head.Nodes.Add(scriptGlobalVariables);
@@ -735,27 +735,27 @@ namespace ZendaVik.HTML5PointConverter
     /// <summary>
     /// Returns the number of the slide whose "sb&lt;n&gt;.jpeg" file holds this background, copying
     /// the file only the first time a path is seen. Slide 1 always copies without searching. Later
-    /// slides reuse the entry whose CheckString equals the path exactly. The list lives on
+    /// slides reuse the entry whose SourcePath equals the path exactly. The list lives on
     /// Html5Converter, so it keeps entries across calls.
     /// </summary>
     private int CheckBackgroundRedundancy(int slideNumber, string backgroundPathReturned) {
       if (slideNumber == 1) {
         //copy background
-        Html5Converter.BackPath temporary = new Html5Converter.BackPath { CheckString = backgroundPathReturned, FilePath = slideNumber };
-        Html5Converter.BackgroundFilePath.Add(temporary);
+        Html5Converter.BackPath firstBackground = new Html5Converter.BackPath { SourcePath = backgroundPathReturned, FileNumber = slideNumber };
+        Html5Converter.BackgroundFilePath.Add(firstBackground);
         CopyImage(backgroundPathReturned, OutputHtmlFolder + "\\sb" + slideNumber + ".jpeg");
-        return temporary.FilePath;
+        return firstBackground.FileNumber;
       }
       for (int i = 0; i < Html5Converter.BackgroundFilePath.Count; i++) {
-        if (Html5Converter.BackgroundFilePath[i].CheckString == backgroundPathReturned) {
-          return Html5Converter.BackgroundFilePath[i].FilePath;
+        if (Html5Converter.BackgroundFilePath[i].SourcePath == backgroundPathReturned) {
+          return Html5Converter.BackgroundFilePath[i].FileNumber;
         }
       }
       //copy bg
-      Html5Converter.BackPath temporary1 = new Html5Converter.BackPath { CheckString = backgroundPathReturned, FilePath = slideNumber };
-      Html5Converter.BackgroundFilePath.Add(temporary1);
+      Html5Converter.BackPath newBackground = new Html5Converter.BackPath { SourcePath = backgroundPathReturned, FileNumber = slideNumber };
+      Html5Converter.BackgroundFilePath.Add(newBackground);
       CopyImage(backgroundPathReturned, OutputHtmlFolder + "\\sb" + slideNumber + ".jpeg");
-      return temporary1.FilePath;
+      return newBackground.FileNumber;
     }
 
     public void AddDoctypeToOutput() {
@@ -816,7 +816,7 @@ namespace ZendaVik.HTML5PointConverter
       }
     }
 
-    private static Image RezizeImage(string path, int percent) {
+    private static Image ResizeImage(string path, int percent) {
       percent--;//required to display image using canvas properly.
       Image sourceImage = Image.FromFile(path);
       // The percentage is reduced by one before scaling, and each side is floored at 2 pixels. For
@@ -927,10 +927,10 @@ namespace ZendaVik.HTML5PointConverter
             if (null != OnMediaConversionStart) {
               OnMediaConversionStart(shape.Video.FilePath);
             }
-            MediaConverter convertAudio = new MediaConverter(shape.Image.Height,
+            MediaConverter convertVideo = new MediaConverter(shape.Image.Height,
                                                              shape.Image.Width, shape.Video.FilePath,
                                                              "vs" + _slideNo + "s" + shape.Id);
-            convertAudio.VideoConversion();
+            convertVideo.VideoConversion();
             if (null != OnMediaConversionEnd) {
               OnMediaConversionEnd();
             }
@@ -1908,13 +1908,13 @@ namespace ZendaVik.HTML5PointConverter
         }
       }
       string anglestring = angle.ToString(CultureInfo.InvariantCulture);
-      TextFieldFormatForRotation addedElementTtoListTextFieldFormatForRotation = new TextFieldFormatForRotation {
+      TextFieldFormatForRotation rotationFormat = new TextFieldFormatForRotation {
         Angle = angle,
         ClassName = "preR" + anglestring.Replace('.', 'd')
       };
-      _textFieldFormatListForRotation.Add(addedElementTtoListTextFieldFormatForRotation);
+      _textFieldFormatListForRotation.Add(rotationFormat);
 
-      return addedElementTtoListTextFieldFormatForRotation.ClassName;
+      return rotationFormat.ClassName;
     }
 
     /// <summary>

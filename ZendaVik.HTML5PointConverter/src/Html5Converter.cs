@@ -44,8 +44,8 @@ namespace ZendaVik.HTML5PointConverter
             /// Holds one background entry; BackgroundFilePath is replaced with a fresh list on each
             /// InitializeConversion.
             /// </summary>
-            public string CheckString;
-            public int FilePath;
+            public string SourcePath;
+            public int FileNumber;
         }
 
         /// <summary>
