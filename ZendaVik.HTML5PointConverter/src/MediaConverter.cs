@@ -18,7 +18,7 @@ namespace ZendaVik.HTML5PointConverter
         private readonly int _width;
         private readonly string _inFileName = "";
         private readonly string _outFileName = "";
-        private ManualResetEvent _mev = new ManualResetEvent(false);
+        private ManualResetEvent _workerDone = new ManualResetEvent(false);
         private static readonly LogHelper LogHelper = new LogHelper(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.ToString());
         /// <summary>
         /// The ffmpeg processes started here that have not ended yet; Html5Converter kills them on
@@ -81,13 +81,13 @@ namespace ZendaVik.HTML5PointConverter
         /// </summary>
         internal void VideoConversion()
         {
-            _mev.Reset();
+            _workerDone.Reset();
             Thread thread = new Thread(ConvertVideoToMp4);
             thread.Start();
             ConvertVideoToOgg();
             // Only the MP4 worker sets the event, and it does so even when that encode threw, so
             // this wait cannot hang on a failed run.
-            _mev.WaitOne();
+            _workerDone.WaitOne();
         }
 
         private void ConvertVideoToSwf()
@@ -167,7 +167,7 @@ namespace ZendaVik.HTML5PointConverter
             process.Close();
             // Must stay outside the try so that VideoConversion is released on both success and
             // failure.
-            _mev.Set();
+            _workerDone.Set();
         }
 
       
@@ -216,11 +216,11 @@ namespace ZendaVik.HTML5PointConverter
         /// </summary>
         public void AudioConversion()
         {
-            _mev.Reset();
+            _workerDone.Reset();
             Thread thread = new Thread(ConvertAudioToMp3);
             thread.Start();
             ConvertAudioToOgg();
-            _mev.WaitOne();
+            _workerDone.WaitOne();
         }
 
         private void ConvertAudioToMp3()
@@ -258,7 +258,7 @@ namespace ZendaVik.HTML5PointConverter
             lock (RunningProcesses) RunningProcesses.Remove(process);
             process.Close();
             // Set regardless of outcome so that AudioConversion cannot block forever.
-            _mev.Set();
+            _workerDone.Set();
         }
 
         private void ConvertAudioToOgg()
