@@ -41,33 +41,33 @@ namespace ZendaVik.HTML5PointConverter
         public void PackageForLms(string scormInputPath, string scormOutputPath)
         {
             //Initialize required objects of LMS SDK.
-            LMSCourseAuthor obj = new LMSCourseAuthor();
+            LMSCourseAuthor courseAuthor = new LMSCourseAuthor();
 
             //Set user defined values in LMS objects.
-            obj.SetDestinationPath(scormOutputPath);
+            courseAuthor.SetDestinationPath(scormOutputPath);
             // These values must be set before CreateCourse, which writes them into the package.
-            obj.CourseTitle = _html5ConverterSettings.CourseTitle;
-            obj.Description = _html5ConverterSettings.Description;
-            obj.Keywords = _html5ConverterSettings.Keywords;
+            courseAuthor.CourseTitle = _html5ConverterSettings.CourseTitle;
+            courseAuthor.Description = _html5ConverterSettings.Description;
+            courseAuthor.Keywords = _html5ConverterSettings.Keywords;
             //Set course type as per selected SCORM type.
             switch (_html5ConverterSettings.ScormType)
             {
 
                 // ScormType.None has no case, so the SDK keeps its default course type for it.
                 case ScormType.Scorm4ThEdition2004:
-                    obj.SetCourseType(CourseType.Type.IMS_SCORM_2004_4th_Edition);
+                    courseAuthor.SetCourseType(CourseType.Type.IMS_SCORM_2004_4th_Edition);
                     break;
                 case ScormType.Scorm3RdEdition2004:
-                    obj.SetCourseType(CourseType.Type.IMS_SCORM_2004_3rd_Edition);
+                    courseAuthor.SetCourseType(CourseType.Type.IMS_SCORM_2004_3rd_Edition);
                     break;
                 case ScormType.Scorm2NdEdition2004:
-                    obj.SetCourseType(CourseType.Type.IMS_SCORM_2004_2nd_Edition);
+                    courseAuthor.SetCourseType(CourseType.Type.IMS_SCORM_2004_2nd_Edition);
                     break;
                 case ScormType.Scorm1Point2:
-                    obj.SetCourseType(CourseType.Type.SCORM_1_2);
+                    courseAuthor.SetCourseType(CourseType.Type.SCORM_1_2);
                     break;
                 case ScormType.AiccApiBinding:
-                    obj.SetCourseType(CourseType.Type.AICC);
+                    courseAuthor.SetCourseType(CourseType.Type.AICC);
                     break;
             }
             //Create new course item.
@@ -78,7 +78,7 @@ namespace ZendaVik.HTML5PointConverter
                 MaxTimeAllowed = _html5ConverterSettings.MaxTimeAllowed
             };
             //Add new course item
-            obj.AddNewCourseItem(lmsCourseItem);
+            courseAuthor.AddNewCourseItem(lmsCourseItem);
           
             //Extract file name
             string fileName = System.IO.Path.GetFileNameWithoutExtension(scormInputPath);
@@ -89,24 +89,24 @@ namespace ZendaVik.HTML5PointConverter
             //Exract directory path.
             string folderPath = scormInputPath.Remove(scormInputPath.Length - fileExt.Length);
             //Set main resource path
-            obj.SetMainResourse(scormInputPath, "");
+            courseAuthor.SetMainResourse(scormInputPath, "");
             //Add files of folder as resource
-            obj.AddResourceFromFolderRecursive(folderPath, true);
+            courseAuthor.AddResourceFromFolderRecursive(folderPath, true);
             // Exactly one runtime script is added, matching the course type set above;
             // ScormType.None adds none and sets no course type.
             if (_html5ConverterSettings.ScormType == ScormType.AiccApiBinding)
             {
-                obj.AddCourseResource(Html5ConverterConstants.ScriptPathAicc, "");
+                courseAuthor.AddCourseResource(Html5ConverterConstants.ScriptPathAicc, "");
             }
             if (_html5ConverterSettings.ScormType == ScormType.Scorm1Point2)
             {
-                obj.AddCourseResource(Html5ConverterConstants.ScriptPath2, "");
+                courseAuthor.AddCourseResource(Html5ConverterConstants.ScriptPath2, "");
             }
             if (_html5ConverterSettings.ScormType == ScormType.Scorm2NdEdition2004 ||
                 _html5ConverterSettings.ScormType == ScormType.Scorm3RdEdition2004 ||
                 _html5ConverterSettings.ScormType == ScormType.Scorm4ThEdition2004)
             {
-                obj.AddCourseResource(Html5ConverterConstants.ScriptPath2004, "");
+                courseAuthor.AddCourseResource(Html5ConverterConstants.ScriptPath2004, "");
             }
 
             //Create course.
@@ -114,7 +114,7 @@ namespace ZendaVik.HTML5PointConverter
             {
                 // The zip takes the input file's base name, so converting two inputs with the same
                 // name into one output folder targets the same zip path.
-                obj.CreateCourse(System.IO.Path.Combine(scormOutputPath, fileName) + ".zip");
+                courseAuthor.CreateCourse(System.IO.Path.Combine(scormOutputPath, fileName) + ".zip");
             }
 
             //Delete the html file and its folder used for packaging.
