@@ -35,10 +35,10 @@ namespace InclussionListManip
         {
             string sPublicKey = GetPublicKeyFromVsto(sVSTOFileName);
             // A relative path throws UriFormatException here; Main then prints the usage text.
-            Uri vstokURL = new Uri(sVSTOFileName);
+            Uri vstoUrl = new Uri(sVSTOFileName);
             try
             {
-                AddInSecurityEntry entry = new AddInSecurityEntry(vstokURL, sPublicKey);
+                AddInSecurityEntry entry = new AddInSecurityEntry(vstoUrl, sPublicKey);
                 UserInclusionList.Add(entry);
             }
             catch (Exception ex)
@@ -79,10 +79,10 @@ namespace InclussionListManip
 
         static void RemoveInclussionList(string sVSTOFileName)
         {
-            Uri vstokURL = new Uri(sVSTOFileName);
+            Uri vstoUrl = new Uri(sVSTOFileName);
             try
             {
-                UserInclusionList.Remove(vstokURL);
+                UserInclusionList.Remove(vstoUrl);
             }
             catch (Exception ex)
             {
