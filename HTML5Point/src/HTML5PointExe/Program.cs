@@ -30,10 +30,7 @@ namespace HTML5PointExe
                 Html5PointInterface.OutPutType outputType = (Html5PointInterface.OutPutType)(Enum.Parse(
                     typeof(Html5PointInterface.OutPutType), parameters[4]));
 
-                HTML5PointSettings settings = new HTML5PointSettings();
-                // The fresh instance only supplies the type for deserialization and is replaced by
-                // the loaded object.
-                settings = (HTML5PointSettings)XmlHandler.DeSerializeAndLoadFromXml(pathToSettingsFile, settings.GetType());
+                HTML5PointSettings settings = (HTML5PointSettings)XmlHandler.DeSerializeAndLoadFromXml(pathToSettingsFile, typeof(HTML5PointSettings));
 
                 Converter convObj = new Converter { HfpSettings = settings, DemoVersion = isDemo, OutputFileName = outputFileName, OutputType = outputType };
             
