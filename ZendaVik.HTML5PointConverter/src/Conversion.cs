@@ -470,8 +470,7 @@ namespace ZendaVik.HTML5PointConverter
         }
         // The sleep lasts as many milliseconds as the slide has shapes, once per shape. For
         // example, 40 shapes take 40 ms each, 1.6 s in total.
-        int sleepTime = readXml.Shapes.Count;
-        System.Threading.Thread.Sleep(sleepTime);
+        System.Threading.Thread.Sleep(readXml.Shapes.Count);
       }
       // With no effect groups, CreateAnimationStringFromDopSequence returns a complete entry such
       // as "s3:{...,c:0}". Dropping its last character and adding "}," restores the brace and adds
@@ -794,12 +793,10 @@ namespace ZendaVik.HTML5PointConverter
     }
 
     private void OptimizePngFile(string fileName) {
-      string exeFilePath = Path.Combine(Html5ConverterConstants.SupportFilePath, "compr.exe");
-
       ProcessStartInfo startInfo = new ProcessStartInfo {
         CreateNoWindow = true,
         UseShellExecute = false,
-        FileName = exeFilePath,
+        FileName = Path.Combine(Html5ConverterConstants.SupportFilePath, "compr.exe"),
         Arguments = "-fast −silent \"" + fileName + "\""
       };
 
@@ -1507,9 +1504,8 @@ namespace ZendaVik.HTML5PointConverter
             // The auto-advance duration is in seconds and is truncated to whole milliseconds. For
             // example, 2.75 gives 2750.
             int time = (int)(timeLine.AutoAdvanceDuration * 1000);
-            string autoString = "s" + _slideNo + ":{t:{i:" + GetTransitionString(transition) + ",n:1},g:0,a:1,f:0,c:{i:1,c0:{i:"
-                                + time + ",c0:{c0:" + 0 + ",c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
-            return autoString;
+            return "s" + _slideNo + ":{t:{i:" + GetTransitionString(transition) + ",n:1},g:0,a:1,f:0,c:{i:1,c0:{i:"
+                   + time + ",c0:{c0:" + 0 + ",c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
           }
           string transString = "s" + _slideNo + ":{t:{i:" + GetTransitionString(transition)
                                + ",n:0},g:0,a:0,f:0,c:0}";
@@ -1529,8 +1525,7 @@ namespace ZendaVik.HTML5PointConverter
         }
         // With no transition, no effects and no auto mode, the slide still gets a fixed 1000 ms
         // entry.
-        string defaultString = "s" + _slideNo + ":{t:{i:1000,c:1,v:0,n:0},g:0,a:0,f:0,c:0}";
-        return defaultString;
+        return "s" + _slideNo + ":{t:{i:1000,c:1,v:0,n:0},g:0,a:0,f:0,c:0}";
       }
       if (transition.EffectName != null) {
         if (autoMode) {
@@ -1848,12 +1843,11 @@ namespace ZendaVik.HTML5PointConverter
     /// example, 0.7 gives 700. The returned text is spliced in after "{i:" by its callers.
     /// </summary>
     private string GetTransitionString(Transition transition) {
-      string transitionString = (int)(transition.Speed * 1000) +
-                                ",c:{c0:0,c1:0,c2:" +
-                                (int)(transition.Speed * 1000) +
-                                ",c3:1,c4:-1,c5:'" + transition.EffectName + "',s0:" + transition.Direction +
-                                "},v:0";
-      return transitionString;
+      return (int)(transition.Speed * 1000) +
+             ",c:{c0:0,c1:0,c2:" +
+             (int)(transition.Speed * 1000) +
+             ",c3:1,c4:-1,c5:'" + transition.EffectName + "',s0:" + transition.Direction +
+             "},v:0";
     }
 
     #endregion
@@ -1907,10 +1901,9 @@ namespace ZendaVik.HTML5PointConverter
           return _textFieldFormatListForRotation[i].ClassName;
         }
       }
-      string anglestring = angle.ToString(CultureInfo.InvariantCulture);
       TextFieldFormatForRotation rotationFormat = new TextFieldFormatForRotation {
         Angle = angle,
-        ClassName = "preR" + anglestring.Replace('.', 'd')
+        ClassName = "preR" + angle.ToString(CultureInfo.InvariantCulture).Replace('.', 'd')
       };
       _textFieldFormatListForRotation.Add(rotationFormat);
 
