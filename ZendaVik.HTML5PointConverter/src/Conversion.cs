@@ -521,7 +521,7 @@ namespace ZendaVik.HTML5PointConverter
         Type = "text/javascript",
         Value = "var gv={w:0,h:0,t:" + divResizer.Nodes.Count + ",a:'" + Address + "',v:0,sh:" + Html5Converter.PresentationHeight
                 + ",sw:" + Html5Converter.PresentationWidth + ",s:" + (Settings.ScormOutput ? 1 : 0) + ",i:[" + _background.TrimEnd(',')
-                + "],f:" + (Settings.FitToWindow ? 0f : Settings.OutputWindowScale / 100f) + ",r:" + 1 + ",p:0};gBD();"
+                + "],f:" + (Settings.FitToWindow ? 0f : Settings.OutputWindowScale / 100f) + ",r:1,p:0};gBD();"
       };
       openHtml.Head.Nodes.Add(scriptGlobalVariables);
       if (Settings.ShowNotes) {
@@ -1118,7 +1118,7 @@ namespace ZendaVik.HTML5PointConverter
                   // advances per field. The pre sits at 0,0 inside the wrapper.
                   Div divWordTypes = new Div { Id = divShape.Id + "p" + (i + 1) + "b" + paragraphPreCount++, Style = "top:" + textField.Top + "px;left:" + textField.Left + "px;" };
                   Div divWordType = new Div { Id = divWordTypes.Id + "c", Class = paragraphClass };
-                  Pre preEleOfPara = new Pre { Style = "left:" + 0 + "px;top:" + 0 + "px;", Class = TextStyleClass(textField.Format, textField.RotationAngle) };
+                  Pre preEleOfPara = new Pre { Style = "left:0px;top:0px;", Class = TextStyleClass(textField.Format, textField.RotationAngle) };
                   if (!String.IsNullOrEmpty(textField.HyperLink)) {
                     if (textField.Format.Underline == true) {
                       preEleOfPara.Style = preEleOfPara.Style + "cursor:pointer;";
@@ -1286,7 +1286,7 @@ namespace ZendaVik.HTML5PointConverter
 
                   Div divWordTypes = new Div { Id = divShape.Id + "p" + (i + 1) + "b" + paragraphPreCount++, Style = "top:" + textField.Top + "px;left:" + textField.Left + "px;" };
                   Div divWordType = new Div { Id = divWordTypes.Id + "c", Class = paragraphClass };
-                  Pre preEleOfPara = new Pre { Style = "left:" + 0 + "px;top:" + 0 + "px;", Class = TextStyleClass(textField.Format, textField.RotationAngle) };
+                  Pre preEleOfPara = new Pre { Style = "left:0px;top:0px;", Class = TextStyleClass(textField.Format, textField.RotationAngle) };
                   if (!String.IsNullOrEmpty(textField.HyperLink)) {
                     if (textField.Format.Underline == true) {
                       preEleOfPara.Style = preEleOfPara.Style + "cursor:pointer;";
@@ -1449,7 +1449,7 @@ namespace ZendaVik.HTML5PointConverter
 
                   Div divWordTypes = new Div { Id = divShape.Id + "p" + (i + 1) + "b" + paragraphPreCount++, Style = "top:" + textField.Top + "px;left:" + textField.Left + "px;" };
                   Div divWordType = new Div { Id = divWordTypes.Id + "c", Class = paragraphClass };
-                  Pre preEleOfPara = new Pre { Style = "left:" + 0 + "px;top:" + 0 + "px;", Class = TextStyleClass(textField.Format, textField.RotationAngle) };
+                  Pre preEleOfPara = new Pre { Style = "left:0px;top:0px;", Class = TextStyleClass(textField.Format, textField.RotationAngle) };
                   if (!String.IsNullOrEmpty(textField.HyperLink)) {
                     if (textField.Format.Underline == true) {
                       preEleOfPara.Style = preEleOfPara.Style + "cursor:pointer;";
@@ -1505,7 +1505,7 @@ namespace ZendaVik.HTML5PointConverter
             // example, 2.75 gives 2750.
             int time = (int)(timeLine.AutoAdvanceDuration * 1000);
             return "s" + _slideNo + ":{t:{i:" + GetTransitionString(transition) + ",n:1},g:0,a:1,f:0,c:{i:1,c0:{i:"
-                   + time + ",c0:{c0:" + 0 + ",c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
+                   + time + ",c0:{c0:0,c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
           }
           string transString = "s" + _slideNo + ":{t:{i:" + GetTransitionString(transition)
                                + ",n:0},g:0,a:0,f:0,c:0}";
@@ -1517,7 +1517,7 @@ namespace ZendaVik.HTML5PointConverter
         if (timeLine.AutoMode == true) {
           int time = (int)(timeLine.AutoAdvanceDuration * 1000);
           string autoString = "s" + _slideNo + ":{t:{i:0,c:0,n:1},g:0,a:1,f:0,c:{i:1,c0:{i:"
-                              + time + ",c0:{c0:" + 0 + ",c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
+                              + time + ",c0:{c0:0,c1:" + time + ",c2:" + time + ",c4:'n',v:0}}}}";
           if (LogHelper.Logger.IsDebugEnabled == true) {
             LogHelper.Logger.Debug("end CreateAnimationStringFromDopSequence");
           }
@@ -1529,8 +1529,7 @@ namespace ZendaVik.HTML5PointConverter
       }
       if (transition.EffectName != null) {
         if (autoMode) {
-          animationScheduleString.Append("{i:" + GetTransitionString(transition) + ",n:"
-                                         + 1 + "},g:0,a:1,f:0,c:{i:" + effectGroupCount);
+          animationScheduleString.Append("{i:" + GetTransitionString(transition) + ",n:1},g:0,a:1,f:0,c:{i:" + effectGroupCount);
           // In auto mode, a first effect that waits for a click gets an extra timed step inserted
           // as c0. That step is as long as the first group's delay. moreTransitionOffset then
           // shifts every group key by one, so the groups become c1, c2 and so on.
@@ -1538,23 +1537,21 @@ namespace ZendaVik.HTML5PointConverter
             moreTransitionOffset = 1;
             animationScheduleString.Append(",c0:{i:"
                                            + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000)
-                                           + ",c0:{c0:" + 0 + ",c1:"
+                                           + ",c0:{c0:0,c1:"
                                            + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000)
-                                           + ",c2:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c3:"
-                                           + 0 + ",c4:'n',v:0}}");
+                                           + ",c2:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000)
+                                           + ",c3:0,c4:'n',v:0}}");
           }
         } else if (dopSequence.EffectGroups[0].Effects[0].Start != StartType.OnClick) {
-          animationScheduleString.Append("{i:" + GetTransitionString(transition) + ",n:"
-                                         + 1 + "},g:0,a:0,f:0,c:{i:" + effectGroupCount);
+          animationScheduleString.Append("{i:" + GetTransitionString(transition) + ",n:1},g:0,a:0,f:0,c:{i:" + effectGroupCount);
         } else {
-          animationScheduleString.Append("{i:" + GetTransitionString(transition) + ",n:"
-                                         + 0 + "},g:0,a:0,f:0,c:{i:" + effectGroupCount);
+          animationScheduleString.Append("{i:" + GetTransitionString(transition) + ",n:0},g:0,a:0,f:0,c:{i:" + effectGroupCount);
         }
       } else if (autoMode == true) {
         animationScheduleString.Append("{i:0,c:0,v:0,n:1},g:0,a:1,f:0,c:{i:" + effectGroupCount);
         if (dopSequence.EffectGroups[0].Effects[0].Start == StartType.OnClick) {
           moreTransitionOffset = 1;
-          animationScheduleString.Append(",c0:{i:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c0:{c0:" + 0 + ",c1:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c2:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c3:" + 0 + ",c4:'n',v:0}}");
+          animationScheduleString.Append(",c0:{i:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c0:{c0:0,c1:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c2:" + (int)(dopSequence.EffectGroups[0].AutoAdvanceDelay * 1000) + ",c3:0,c4:'n',v:0}}");
         }
       } else if (dopSequence.EffectGroups[0].Effects[0].Start != StartType.OnClick) {
         animationScheduleString.Append("{i:0,c:1,v:0,n:1},g:0,a:0,f:0,c:{i:" + effectGroupCount);
@@ -1668,12 +1665,11 @@ namespace ZendaVik.HTML5PointConverter
         // effect entries are trimmed instead, so the object literal stays valid.
         if (autoMode) {
           if (effectGroupIndex != effectGroupCount - 1) {
-            animationScheduleString.Append("c" + effectIndex + ":{c0:" + 0 +
-                                           ",c1:" +
+            animationScheduleString.Append("c" + effectIndex + ":{c0:0,c1:" +
                                            (int)((effectGroup.Duration + dopSequence.EffectGroups[effectGroupIndex + 1].AutoAdvanceDelay) * 1000) + ",c2:" +
                                            (int)((effectGroup.Duration + dopSequence.EffectGroups[effectGroupIndex + 1].AutoAdvanceDelay) * 1000) + ",c4:'n',v:0}");
           } else {
-            animationScheduleString.Append("c" + effectIndex + ":{c0:" + 0 + ",c1:" +
+            animationScheduleString.Append("c" + effectIndex + ":{c0:0,c1:" +
                                            (int)((dopSequence.DelayAtEndOfSlide + effectGroup.Duration) * 1000) + ",c2:" +
                                            (int)((dopSequence.DelayAtEndOfSlide + effectGroup.Duration) * 1000) + ",c4:'n',v:0}");
           }
@@ -1773,7 +1769,7 @@ namespace ZendaVik.HTML5PointConverter
           }
         case AnimType.VideoPlay:
           VideoEffect videoPlayEffect = (VideoEffect)effect.MediaEffect;
-          effectString = effectString + "5,c5:" + 5 + ",c6:'s" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
+          effectString = effectString + "5,c5:5,c6:'s" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
           // A stop value of zero or less is written as 1. For example, -1 becomes s0:1.
           int stopTimePlay = videoPlayEffect.StopPlayingAfterSlide;
           if (stopTimePlay <= 0) {
@@ -1784,7 +1780,7 @@ namespace ZendaVik.HTML5PointConverter
           break;
         case AnimType.VideoPause:
           VideoEffect videoPauseEffect = (VideoEffect)effect.MediaEffect;
-          effectString = effectString + "5,c5:" + 6 + ",c6:'s" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
+          effectString = effectString + "5,c5:6,c6:'s" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
           int stopTimePause = videoPauseEffect.StopPlayingAfterSlide;
           if (stopTimePause <= 0) {
             effectString += 1;
@@ -1794,7 +1790,7 @@ namespace ZendaVik.HTML5PointConverter
           break;
         case AnimType.VideoStop:
           VideoEffect videoStopEffect = (VideoEffect)effect.MediaEffect;
-          effectString = effectString + "5,c5:" + 7 + ",c6:'s" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
+          effectString = effectString + "5,c5:7,c6:'s" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
           int stopTimeStop = videoStopEffect.StopPlayingAfterSlide;
           if (stopTimeStop <= 0) {
             effectString += 1;
@@ -1804,7 +1800,7 @@ namespace ZendaVik.HTML5PointConverter
           break;
         case AnimType.AudioPlay:
           AudioEffect audioPlayEffect = (AudioEffect)effect.MediaEffect;
-          effectString = effectString + "8,c5:" + 8 + ",c6:'as" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
+          effectString = effectString + "8,c5:8,c6:'as" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
           int stopTimeAudioPlay = audioPlayEffect.StopPlayingAfterSlide;
           if (stopTimeAudioPlay <= 0) {
             effectString += 1;
@@ -1814,7 +1810,7 @@ namespace ZendaVik.HTML5PointConverter
           break;
         case AnimType.AudioPause:
           AudioEffect audioPauseEffect = (AudioEffect)effect.MediaEffect;
-          effectString = effectString + "8,c5:" + 9 + ",c6:'as" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
+          effectString = effectString + "8,c5:9,c6:'as" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
           int stopTimeAudioPause = audioPauseEffect.StopPlayingAfterSlide;
           if (stopTimeAudioPause <= 0) {
             effectString += 1;
@@ -1824,7 +1820,7 @@ namespace ZendaVik.HTML5PointConverter
           break;
         case AnimType.AudioStop:
           AudioEffect audioStopEffect = (AudioEffect)effect.MediaEffect;
-          effectString = effectString + "8,c5:" + 0 + ",c6:'as" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
+          effectString = effectString + "8,c5:0,c6:'as" + _slideNo + "s" + shapeIdOfEffect + "',s0:";
           int stopTimeAudioStop = audioStopEffect.StopPlayingAfterSlide;
           if (stopTimeAudioStop <= 0) {
             effectString += 1;
