@@ -363,19 +363,19 @@ namespace ZendaVik.HTML5PointConverter
       openHtml.Save(OutputHtmlFile);
     }
 
-    public int ConvertSlide(string slideXmFilePath) {
+    public int ConvertSlide(string slideXmlFilePath) {
       //open HTML
       Html openHtml = new Html();
       openHtml.Open(OutputHtmlFile);
       if (LogHelper.Logger.IsDebugEnabled == true) {
-        LogHelper.Logger.Debug("ConvertSlide START, slideXmFilePath: " + slideXmFilePath);
+        LogHelper.Logger.Debug("ConvertSlide START, slideXmlFilePath: " + slideXmlFilePath);
       }
       //open XML
       Slide readXml = new Slide();
       try {
         // A failure to open the XML is rethrown as a plain Exception that carries only the
         // message.
-        readXml.Open(slideXmFilePath);
+        readXml.Open(slideXmlFilePath);
       } catch (Exception ex) {
         if (LogHelper.Logger.IsDebugEnabled == true) {
           LogHelper.Logger.Error("error in opening xml: " + ex.Message);
