@@ -12,7 +12,7 @@ namespace ZendaVik.HTML5PointConverter
         /// <summary>
         /// User Defined Settings from UI.
         /// </summary>
-        private Html5ConverterSettings _html5ConverterSettings = new Html5ConverterSettings();
+        private Html5ConverterSettings _html5ConverterSettings;
 
         #endregion Private Variables
 
